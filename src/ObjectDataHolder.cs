@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class ObjectDataHolder : MonoBehaviour
+{
+    public string Name;
+}
