@@ -1,0 +1,5 @@
+public interface IObserving
+{
+    void PlayerIsLooking();
+    void PlayerIsNotLooking();
+}

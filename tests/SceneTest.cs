@@ -1,0 +1,23 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Each test plays Unity's part on an empty scene, as the example does, and reads what the scripts log.
+public abstract class SceneTest : IDisposable
+{
+    private readonly StringWriter log = new StringWriter();
+
+    protected SceneTest() => Console.SetOut(log);
+
+    protected string Log => log.ToString();
+
+    public void Dispose()
+    {
+        PlayerLoop.Quit();
+        SceneManager.LoadScene("Empty");
+    }
+}
