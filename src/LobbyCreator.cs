@@ -149,7 +149,7 @@ public class LobbyCreator : MonoBehaviour
                 IsPrivate = false         
             };
 
-            await LobbyService.Instance.UpdateLobbyAsync(hostLobby.Id, options);
+            hostLobby = await LobbyService.Instance.UpdateLobbyAsync(hostLobby.Id, options);
             Debug.Log("Lobby updated successfully.");
         }
         catch (LobbyServiceException e)

@@ -46,7 +46,7 @@ namespace Unity.Services.Lobbies
     public class LobbyService
     {
         public static LobbyService Instance { get; } = new LobbyService();
-        private readonly Dictionary<string, Lobby> lobbies = new Dictionary<string, Lobby>();
+        private readonly List<Lobby> lobbies = new List<Lobby>();
 
         public Task<Lobby> CreateLobbyAsync(string lobbyName, int maxPlayers, CreateLobbyOptions options)
         {
@@ -60,7 +60,7 @@ namespace Unity.Services.Lobbies
                 Data = new Dictionary<string, DataObject>(options.Data)
             };
             lobby.Players.Add(new Player { Id = AuthenticationService.Instance.PlayerId });
-            lobbies[lobby.Id] = lobby;
+            lobbies.Add(lobby);
             return Answer(lobby);
         }
 
@@ -74,17 +74,17 @@ namespace Unity.Services.Lobbies
 
         public Task SendHeartbeatPingAsync(string lobbyId) => Answer(Find(lobbyId));
 
-        public Task DeleteLobbyAsync(string lobbyId) => Task.FromResult(lobbies.Remove(Find(lobbyId).Id));
+        public Task DeleteLobbyAsync(string lobbyId) => Task.FromResult(lobbies.Remove(Find(lobbyId)));
 
         public Task<Lobby> GetLobbyAsync(string lobbyId) => Answer(Find(lobbyId));
 
         public Task<Lobby> JoinLobbyByIdAsync(string lobbyId) => Join(Find(lobbyId));
 
         public Task<QueryResponse> QueryLobbiesAsync() =>
-            Task.FromResult(new QueryResponse { Results = lobbies.Values.Where(l => !l.IsPrivate).Select(l => l.Copy()).ToList() });
+            Task.FromResult(new QueryResponse { Results = lobbies.Where(l => !l.IsPrivate).Select(l => l.Copy()).ToList() });
 
         public Task<Lobby> QuickJoinLobbyAsync() =>
-            Join(lobbies.Values.FirstOrDefault(l => !l.IsPrivate && l.Players.Count < l.MaxPlayers) ?? throw new LobbyServiceException("No lobby to join"));
+            Join(lobbies.FirstOrDefault(l => !l.IsPrivate && l.Players.Count < l.MaxPlayers) ?? throw new LobbyServiceException("No lobby to join"));
 
         private Task<Lobby> Join(Lobby lobby)
         {
@@ -93,7 +93,7 @@ namespace Unity.Services.Lobbies
             return Answer(lobby);
         }
 
-        private Lobby Find(string lobbyId) => lobbies.TryGetValue(lobbyId, out Lobby lobby) ? lobby : throw new LobbyServiceException("Lobby not found");
+        private Lobby Find(string lobbyId) => lobbies.Find(l => l.Id == lobbyId) ?? throw new LobbyServiceException("Lobby not found");
 
         private static Task<Lobby> Answer(Lobby lobby) => Task.FromResult(lobby.Copy());
     }

@@ -226,13 +226,14 @@ namespace UnityEngine
         public static void Frame(float deltaTime = 0.02f)
         {
             Time.deltaTime = deltaTime;
+            Coroutine[] waiting = coroutines.ToArray();
             foreach (MonoBehaviour b in Running().Where(b => !b.started))
             {
                 b.started = true;
                 b.Send("Start");
             }
             foreach (MonoBehaviour b in Running().Where(b => b.started)) b.Send("Update");
-            foreach (Coroutine c in coroutines.ToArray())
+            foreach (Coroutine c in waiting.Where(coroutines.Contains))
                 if ((c.wait -= deltaTime) <= 0) c.Step();
             foreach (GameObject go in destroys.ToArray()) go.Kill();
             destroys.Clear();

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using Unity.Services.Lobbies;
+using Unity.Services.Lobbies.Models;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -19,5 +21,7 @@ public abstract class SceneTest : IDisposable
     {
         PlayerLoop.Quit();
         SceneManager.LoadScene("Empty");
+        foreach (Lobby lobby in LobbyService.Instance.QueryLobbiesAsync().Result.Results)
+            LobbyService.Instance.DeleteLobbyAsync(lobby.Id);
     }
 }
