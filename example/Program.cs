@@ -44,6 +44,11 @@ Scenes.Hold("<Keyboard>/space", 0f, 10);
 Console.WriteLine($"-- Landed at {level.player.transform.position}");
 Scenes.Hold("<Gamepad>/leftStick", new Vector2(1, 0), 5);
 Console.WriteLine($"-- Walked right to {level.player.transform.position}; crate velocity {level.crate.GetComponent<Rigidbody>().velocity}");
+foreach (int damage in new[] { 30, 100 })
+{
+    level.player.GetComponent<IDamagable>().TakeDamage(damage);
+    Console.WriteLine($"-- Took {damage} damage: health bar {level.healthBar.GetComponent<UnityEngine.UI.Image>().fillAmount}");
+}
 level.camera.transform.Rotate(0, 90, 0);
 PlayerLoop.Frame();
 Console.WriteLine($"-- Looking away: outline {level.cube.GetComponent<Outline>().enabled}, name shown \"{level.itemName.GetComponent<TextMeshProUGUI>().text}\"");
@@ -113,7 +118,7 @@ public static class Scenes
 // The game scene: its managers and UI, the spawn points, the ground, a cube to look at, a crate to push, the camera and the player.
 public class Level
 {
-    public readonly GameObject player, cube, crate, camera, itemName, version;
+    public readonly GameObject player, cube, crate, camera, itemName, version, healthBar;
 
     public Level(ulong owner = 0)
     {
@@ -149,7 +154,9 @@ public class Level
         player.AddComponent<CharacterController>();
         player.AddComponent<PlayerMovementSystem>().Set("movementSpeed", 5f).Set("runSpeed", 10f).Set("gravitySpeed", 20f).Set("jumpHeight", 6f).Set("rotationSense", 0.9f);
         player.AddComponent<PlayerInteractionSystem>().Set("castLength", 5).Set("castMask", (LayerMask)(1 << 6)).Set("eventManager", events);
-        player.AddComponent<PlayerHealthSystem>();
+        healthBar = Scenes.Make("HealthBar");
+        healthBar.AddComponent<PlayerHealthBar>().Set("image", healthBar.AddComponent<UnityEngine.UI.Image>());
+        player.AddComponent<PlayerHealthSystem>().Set("healthBar", healthBar.GetComponent<PlayerHealthBar>());
         player.AddComponent<SpawnManager>();
         player.AddComponent<NetworkObject>().OwnerClientId = owner;
         player.AddComponent<PlayerNetworkSystem>().Set("fpsCam", Scenes.Make("FirstPersonCamera", player.transform).AddComponent<CinemachineCamera>());

@@ -11,7 +11,7 @@ public class PlayerHealthBar : MonoBehaviour
         image = GetComponent<Image>();
     }
 
-    public void Refresh(int amount)
+    public void Refresh(float amount)
     {
         image.fillAmount = amount;
         Debug.Log(amount);

@@ -8,6 +8,9 @@ public class PlayerHealthSystem : MonoBehaviour, IDamagable
     [SerializeField]
     private int currentHealth;
 
+    [SerializeField]
+    private PlayerHealthBar healthBar;
+
     // Start is called before the first frame update
     void Start()
     {
@@ -19,15 +22,13 @@ public class PlayerHealthSystem : MonoBehaviour, IDamagable
     public void TakeDamage(int damage)
     {
         //dont want damage to go past 0
-        if (currentHealth >= damage)
-        {
-            currentHealth -= damage;
-            RefreshHealth();
-        }
+        currentHealth = currentHealth >= damage ? currentHealth - damage : 0;
+        RefreshHealth();
     }
 
     private void RefreshHealth()
     {
+        healthBar.Refresh((float)currentHealth / maxHealth);
     }
 
     // Update is called once per frame
