@@ -157,7 +157,7 @@ public class Level
         healthBar = Scenes.Make("HealthBar");
         healthBar.AddComponent<PlayerHealthBar>().Set("image", healthBar.AddComponent<UnityEngine.UI.Image>());
         player.AddComponent<PlayerHealthSystem>().Set("healthBar", healthBar.GetComponent<PlayerHealthBar>());
-        player.AddComponent<SpawnManager>();
+        player.AddComponent<SpawnManager>().Set("spawnPoses", new Transform[0]); // an unset serialized array loads empty
         player.AddComponent<NetworkObject>().OwnerClientId = owner;
         player.AddComponent<PlayerNetworkSystem>().Set("fpsCam", Scenes.Make("FirstPersonCamera", player.transform).AddComponent<CinemachineCamera>());
         BasicRigidBodyPush push = player.AddComponent<BasicRigidBodyPush>();

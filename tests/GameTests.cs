@@ -18,6 +18,15 @@ public class GameTests : SceneTest
         level = new Level();
     }
 
+    private string Position => level.player.transform.position.ToString();
+
+    private static GameObject Player(string name)
+    {
+        GameObject player = Scenes.Make(name);
+        player.AddComponent<SpawnManager>().Set("spawnPoses", new Transform[0]);
+        return player;
+    }
+
     [Fact]
     public void DamageLowersTheBarAndStopsAtZero()
     {
@@ -29,5 +38,176 @@ public class GameTests : SceneTest
         level.player.GetComponent<IDamagable>().TakeDamage(100);
         PlayerLoop.Frame();
         Assert.Equal(0f, bar.fillAmount);
+    }
+
+    [Fact]
+    public void SpawnTakesThePointOfTheClientId()
+    {
+        PlayerLoop.Frame();
+        Assert.Equal("(0.00, 1.00, 0.00)", Position);
+        (NetworkManager client, _) = Scenes.Machine("Client");
+        client.StartClient();
+        GameObject second = Player("Second");
+        PlayerLoop.Frame();
+        (NetworkManager third, _) = Scenes.Machine("Third");
+        third.StartClient();
+        GameObject past = Player("Past");
+        PlayerLoop.Frame();
+        Assert.Equal(("(0.00, 1.00, -3.00)", "(0.00, 0.00, 0.00)"), (second.transform.position.ToString(), past.transform.position.ToString()));
+        GameObject.Find("SpawnManager").name = "Spawns";
+        GameObject lost = Player("Lost");
+        PlayerLoop.Frame();
+        Assert.Contains("Error: SpawnManager not found in the scene.", Log);
+        Assert.Equal("(0.00, 0.00, 0.00)", lost.transform.position.ToString());
+    }
+
+    [Fact]
+    public void MovementWalksRunsAndTurnsAlongTheFacing()
+    {
+        PlayerLoop.Frame();
+        Scenes.Hold("<Gamepad>/leftStick", new Vector2(0, 1), 5);
+        Assert.Equal("(0.00, 1.00, 2.50)", Position);
+        InputSystem.Set("<Keyboard>/leftShift", 1f);
+        Scenes.Hold("<Gamepad>/leftStick", new Vector2(0, 1), 1);
+        Assert.Equal("(0.00, 1.00, 3.50)", Position);
+        Scenes.Hold("<Gamepad>/leftStick", new Vector2(0, -1), 1);
+        InputSystem.Set("<Keyboard>/leftShift", 0f);
+        Assert.Equal("(0.00, 1.00, 3.00)", Position);
+        Scenes.Hold("<Mouse>/delta", new Vector2(10, 0), 1);
+        Scenes.Hold("<Gamepad>/leftStick", new Vector2(0, 1), 1);
+        Assert.Equal("(0.50, 1.00, 3.00)", Position);
+    }
+
+    [Fact]
+    public void JumpRisesAndFallsBackWithoutSteeringInTheAir()
+    {
+        PlayerLoop.Frame();
+        Scenes.Press("<Keyboard>/space");
+        Scenes.Hold("<Gamepad>/leftStick", new Vector2(1, 0), 3);
+        Assert.Equal("(0.00, 2.20, 0.00)", Position);
+        Scenes.Hold("<Keyboard>/space", 0f, 10);
+        string landed = Position;
+        PlayerLoop.Frame();
+        Assert.True(level.player.transform.position.y < 1.1f);
+        Assert.Equal(landed, Position);
+    }
+
+    [Fact]
+    public void LookingOutlinesAndNamesTheCubeWithinLengthAndMask()
+    {
+        Outline outline = level.cube.GetComponent<Outline>();
+        TextMeshProUGUI text = level.itemName.GetComponent<TextMeshProUGUI>();
+        PlayerLoop.Frame();
+        Assert.Equal((true, "Cube"), (outline.enabled, text.text));
+        level.camera.transform.Rotate(0, 90, 0);
+        PlayerLoop.Frame();
+        Assert.Equal((false, null), (outline.enabled, text.text));
+        level.camera.transform.Rotate(0, -90, 0);
+        level.cube.layer = 0;
+        PlayerLoop.Frame();
+        Assert.False(outline.enabled);
+        level.cube.layer = 6;
+        level.camera.transform.position = new Vector3(0, 1.5f, -2);
+        PlayerLoop.Frame();
+        Assert.False(outline.enabled);
+    }
+
+    [Fact]
+    public void IntractInteractsOnlyWithWhatIsLookedAt()
+    {
+        PlayerLoop.Frame();
+        Scenes.Press("<Keyboard>/e");
+        Assert.Contains("im a cube", Log);
+        level.camera.transform.Rotate(0, 90, 0);
+        PlayerLoop.Frame();
+        Scenes.Press("<Keyboard>/e");
+        Assert.Single(System.Text.RegularExpressions.Regex.Matches(Log, "im a cube"));
+    }
+
+    [Fact]
+    public void WalkingIntoACratePushesItOnlyWhenAllowed()
+    {
+        PlayerLoop.Frame();
+        Rigidbody crate = level.crate.GetComponent<Rigidbody>();
+        Scenes.Hold("<Gamepad>/leftStick", new Vector2(1, 0), 5);
+        Assert.Equal("(1.10, 0.00, 0.00)", crate.velocity.ToString());
+        BasicRigidBodyPush push = level.player.GetComponent<BasicRigidBodyPush>();
+        CharacterController controller = level.player.GetComponent<CharacterController>();
+        // No push with canPush off, a kinematic crate, a crate on another layer, or a hit from above.
+        for (int blocked = 0; blocked < 4; blocked++)
+        {
+            (push.canPush, crate.isKinematic, level.crate.layer, crate.velocity) = (blocked != 0, blocked == 1, blocked == 2 ? 7 : 8, new Vector3());
+            level.player.transform.position = blocked == 3 ? new Vector3(2.3f, 2.2f, 0) : new Vector3(2, 1, 0);
+            controller.Move(blocked == 3 ? new Vector3(0.2f, -0.5f, 0) : new Vector3(0.5f, 0, 0));
+            Assert.Equal(0f, crate.velocity.magnitude);
+        }
+    }
+
+    [Fact]
+    public void FirstPersonCameraStaysOnlyOnTheOwnedPlayer()
+    {
+        GameObject other = Scenes.Make("Other", active: false);
+        other.AddComponent<NetworkObject>().OwnerClientId = 1;
+        CinemachineCamera otherCam = Scenes.Make("Cam", other.transform).AddComponent<CinemachineCamera>();
+        other.AddComponent<PlayerNetworkSystem>().Set("fpsCam", otherCam);
+        other.SetActive(true);
+        PlayerLoop.Frame();
+        Assert.True(level.player.transform.GetChild(0).GetComponent<CinemachineCamera>().enabled);
+        Assert.False(otherCam.enabled);
+    }
+
+    [Fact]
+    public void GameSceneLocksAndHidesTheCursor()
+    {
+        (Cursor.lockState, Cursor.visible) = (CursorLockMode.None, true);
+        PlayerLoop.Frame();
+        Assert.Equal((CursorLockMode.Locked, false), (Cursor.lockState, Cursor.visible));
+    }
+
+    [Fact]
+    public void VersionShowsTheGameVersion()
+    {
+        PlayerLoop.Frame();
+        Assert.Equal("V 1.0", level.version.GetComponent<TextMeshProUGUI>().text);
+    }
+
+    [Fact]
+    public void DropdownSampleShowsTheSelectionOrAsksForOne()
+    {
+        GameObject sample = Scenes.Make("Sample");
+        TextMeshProUGUI text = sample.AddComponent<TextMeshProUGUI>();
+        TMP_Dropdown without = Scenes.Make("Without").AddComponent<TMP_Dropdown>(), with = Scenes.Make("With").AddComponent<TMP_Dropdown>();
+        DropdownSample dropdowns = sample.AddComponent<DropdownSample>();
+        dropdowns.Set("text", text).Set("dropdownWithoutPlaceholder", without).Set("dropdownWithPlaceholder", with);
+        (without.value, with.value) = (2, 1);
+        dropdowns.OnButtonClick();
+        Assert.Equal("Selected values:\n2 - 1", text.text);
+        with.value = -1;
+        dropdowns.OnButtonClick();
+        Assert.Equal("Error: Please make a selection", text.text);
+    }
+
+    [Fact]
+    public void SecondManagersDestroyThemselvesAtTheEndOfTheFrame()
+    {
+        UiManager ui = Scenes.Make("UiManager").AddComponent<UiManager>();
+        GameManager game = GameObject.Find("GameManager").GetComponent<GameManager>();
+        InputManager input = GameObject.Find("InputManager").GetComponent<InputManager>();
+        var seconds = new Component[] { Scenes.Make("G").AddComponent<GameManager>(), Scenes.Make("U").AddComponent<UiManager>(), Scenes.Make("I").AddComponent<InputManager>() };
+        Assert.All(seconds, second => Assert.True(second != null));
+        PlayerLoop.Frame();
+        Assert.All(seconds, second => Assert.True(second == null));
+        Assert.Equal(new Component[] { game, ui, input }, new Component[] { GameManager.Singleton, UiManager.Singleton, InputManager.Singleton });
+    }
+
+    [Fact]
+    public void InputManagerReadsMovementAndLook()
+    {
+        InputSystem.Set("<Gamepad>/leftStick", new Vector2(0.5f, -1));
+        InputSystem.Set("<Mouse>/delta", new Vector2(2, 3));
+        (Vector2 movement, Vector2 look) = (InputManager.Singleton.GetMovement(), InputManager.Singleton.GetLook());
+        InputSystem.Set("<Gamepad>/leftStick", new Vector2());
+        InputSystem.Set("<Mouse>/delta", new Vector2());
+        Assert.Equal((0.5f, -1f, 2f, 3f), (movement.x, movement.y, look.x, look.y));
     }
 }
