@@ -121,7 +121,7 @@ public class GameTests : SceneTest
         level.camera.transform.Rotate(0, 90, 0);
         PlayerLoop.Frame();
         Scenes.Press("<Keyboard>/e");
-        Assert.Single(System.Text.RegularExpressions.Regex.Matches(Log, "im a cube"));
+        Assert.Equal(1, Count("im a cube"));
     }
 
     [Fact]

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Text.RegularExpressions;
 using Unity.Netcode;
 using Unity.Services.Authentication;
 using Unity.Services.Lobbies;
@@ -22,8 +21,6 @@ public class MenuTests : SceneTest
     private static Lobby Listed() => LobbyService.Instance.QueryLobbiesAsync().Result.Results.Single();
 
     private static Lobby Bare(bool isPrivate) => LobbyService.Instance.CreateLobbyAsync("Bare", 2, new CreateLobbyOptions { Data = new(), IsPrivate = isPrivate }).Result;
-
-    private int Count(string text) => Regex.Matches(Log, Regex.Escape(text)).Count;
 
     [Fact]
     public void SignInLogsThePlayer()

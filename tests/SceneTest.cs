@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text.RegularExpressions;
 using Unity.Services.Lobbies;
 using Unity.Services.Lobbies.Models;
 using UnityEngine;
@@ -16,6 +17,8 @@ public abstract class SceneTest : IDisposable
     protected SceneTest() => Console.SetOut(log);
 
     protected string Log => log.ToString();
+
+    protected int Count(string text) => Regex.Matches(Log, Regex.Escape(text)).Count;
 
     public void Dispose()
     {
