@@ -56,7 +56,7 @@ public class LobbyCreator : MonoBehaviour
             
             // CreateRelay assigns the JoinCode field, which GetLobbyData reads, so the update must
             // come after it.
-            await CreateRelay(maxPlayers);
+            if (!await CreateRelay(maxPlayers)) return;
             await UpdateLobby(); 
 
             // StartHost uses the relay data that CreateRelay set on the transport.
@@ -70,7 +70,7 @@ public class LobbyCreator : MonoBehaviour
         }
     }
 
-    private async Task CreateRelay(int maxPlayers)
+    private async Task<bool> CreateRelay(int maxPlayers)
     {
         try
         {
@@ -83,10 +83,12 @@ public class LobbyCreator : MonoBehaviour
             Debug.Log("Relay join code: " + JoinCode);
             
             await UpdateLobby();  
+            return true;
         }
         catch (RelayServiceException e)
         {
             Debug.LogError($"Error creating Relay allocation: {e.Message}");
+            return false;
         }
     }
 

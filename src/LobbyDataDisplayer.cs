@@ -68,7 +68,7 @@ public class LobbyDataDisplayer : MonoBehaviour
             Debug.Log("Join code received: " + joinCode);
 
             // Step 1: Join the Relay server to get in-game connection data
-            await JoinWithRelay(joinCode);
+            if (!await JoinWithRelay(joinCode)) return;
 
             // Step 2: Join the lobby 
             await LobbyService.Instance.JoinLobbyByIdAsync(Lobby.Id);
@@ -87,17 +87,19 @@ public class LobbyDataDisplayer : MonoBehaviour
     }
 
 
-    private async Task JoinWithRelay(string joinCode)
+    private async Task<bool> JoinWithRelay(string joinCode)
     {
         try
         {
             JoinAllocation allocation = await RelayService.Instance.JoinAllocationAsync(joinCode);
             NetworkManager.Singleton.GetComponent<UnityTransport>().SetRelayServerData(new RelayServerData(allocation, "dtls"));
             Debug.Log("Relay join successful.");
+            return true;
         }
         catch (RelayServiceException e)
         {
             Debug.LogError($"Error joining relay: {e.Message}");
+            return false;
         }
     }
 

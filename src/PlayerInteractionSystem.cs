@@ -71,13 +71,13 @@ public class PlayerInteractionSystem : NetworkBehaviour
 
     void Interact()
     {
-        if (currentObject == null)
+        if (!IsOwner || currentObject == null)
         {
             return;
         }
         Debug.Log("hey");
 
-        currentObject.GetComponent<IInteractable>().Interact();
+        currentObject.GetComponent<IInteractable>()?.Interact();
     }
 
     void OnEnable()
@@ -95,6 +95,14 @@ public class PlayerInteractionSystem : NetworkBehaviour
 
         // Now subscribe to the OnLook event
         InputManager.Singleton.OnLook += Interact;
+    }
+
+    void OnDisable()
+    {
+        if (InputManager.Singleton != null)
+        {
+            InputManager.Singleton.OnLook -= Interact;
+        }
     }
 
 }

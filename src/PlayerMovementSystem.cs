@@ -23,6 +23,8 @@ public class PlayerMovementSystem : NetworkBehaviour
 
     private void Update()
     {
+        if (!IsOwner) return;
+
         // Order matters: input sets velocity, Move applies it, then gravity adjusts velocity.y for
         // the next frame.
         HandleInput();
@@ -79,7 +81,7 @@ public class PlayerMovementSystem : NetworkBehaviour
 
     private void Jump()
     {
-        if (!IsGrounded()) return;
+        if (!IsOwner || !IsGrounded()) return;
         
         velocity.y = jumpHeight;
         Debug.Log("Jumped");

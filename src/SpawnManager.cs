@@ -34,8 +34,8 @@ public class SpawnManager : NetworkBehaviour
 
     private void SpawnPlayer()
     {
-        // Client id 0 takes the first child and id 1 the second.
-        int clientIndex = (int)NetworkManager.Singleton.LocalClientId;
+        // The owner's client id picks the point: id 0 takes the first child and id 1 the second.
+        int clientIndex = (int)OwnerClientId;
 
         // Ids past the list leave the position unchanged.
         if (clientIndex < 0 || clientIndex >= spawnPoses.Length) return;

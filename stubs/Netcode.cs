@@ -65,6 +65,8 @@ namespace Unity.Netcode
     public class NetworkBehaviour : MonoBehaviour
     {
         public bool IsServer => NetworkManager.Singleton.IsServer;
+        public bool IsOwner => GetComponent<NetworkObject>().IsOwner;
+        public ulong OwnerClientId => GetComponent<NetworkObject>().OwnerClientId;
     }
 
     public class NetworkObject : MonoBehaviour

@@ -20,10 +20,12 @@ public class GameTests : SceneTest
 
     private string Position => level.player.transform.position.ToString();
 
-    private static GameObject Player(string name)
+    private static GameObject Player(string name, ulong owner)
     {
-        GameObject player = Scenes.Make(name);
+        GameObject player = Scenes.Make(name, active: false);
         player.AddComponent<SpawnManager>().Set("spawnPoses", new Transform[0]);
+        player.AddComponent<NetworkObject>().OwnerClientId = owner;
+        player.SetActive(true);
         return player;
     }
 
@@ -41,21 +43,17 @@ public class GameTests : SceneTest
     }
 
     [Fact]
-    public void SpawnTakesThePointOfTheClientId()
+    public void SpawnTakesThePointOfTheOwnersClientId()
     {
         PlayerLoop.Frame();
         Assert.Equal("(0.00, 1.00, 0.00)", Position);
-        (NetworkManager client, _) = Scenes.Machine("Client");
-        client.StartClient();
-        GameObject second = Player("Second");
-        PlayerLoop.Frame();
-        (NetworkManager third, _) = Scenes.Machine("Third");
-        third.StartClient();
-        GameObject past = Player("Past");
+        // Both run on the host machine, as every machine holds every player.
+        GameObject second = Player("Second", 1);
+        GameObject past = Player("Past", 2);
         PlayerLoop.Frame();
         Assert.Equal(("(0.00, 1.00, -3.00)", "(0.00, 0.00, 0.00)"), (second.transform.position.ToString(), past.transform.position.ToString()));
         GameObject.Find("SpawnManager").name = "Spawns";
-        GameObject lost = Player("Lost");
+        GameObject lost = Player("Lost", 0);
         PlayerLoop.Frame();
         Assert.Contains("Error: SpawnManager not found in the scene.", Log);
         Assert.Equal("(0.00, 0.00, 0.00)", lost.transform.position.ToString());
@@ -76,6 +74,11 @@ public class GameTests : SceneTest
         Scenes.Hold("<Mouse>/delta", new Vector2(10, 0), 1);
         Scenes.Hold("<Gamepad>/leftStick", new Vector2(0, 1), 1);
         Assert.Equal("(0.50, 1.00, 3.00)", Position);
+        // Another machine's player doesn't follow this machine's input.
+        level.player.GetComponent<NetworkObject>().OwnerClientId = 1;
+        Scenes.Press("<Keyboard>/space");
+        Scenes.Hold("<Gamepad>/leftStick", new Vector2(0, 1), 1);
+        Assert.Equal(("(0.50, 1.00, 3.00)", 0), (Position, Count("Jumped")));
     }
 
     [Fact]
@@ -113,13 +116,26 @@ public class GameTests : SceneTest
     }
 
     [Fact]
-    public void IntractInteractsOnlyWithWhatIsLookedAt()
+    public void IntractInteractsOnlyWithWhatIsLookedAtByTheOwnedPlayer()
     {
         PlayerLoop.Frame();
         Scenes.Press("<Keyboard>/e");
         Assert.Contains("im a cube", Log);
+        level.player.GetComponent<NetworkObject>().OwnerClientId = 1;
+        Scenes.Press("<Keyboard>/e");
+        level.player.GetComponent<NetworkObject>().OwnerClientId = 0;
         level.camera.transform.Rotate(0, 90, 0);
         PlayerLoop.Frame();
+        Scenes.Press("<Keyboard>/e");
+        Assert.Equal(1, Count("im a cube"));
+        // An observable object that can't be interacted with.
+        GameObject plain = Scenes.Make("Plain");
+        (plain.layer, plain.transform.position) = (6, new Vector3(-4, 1.5f, 0));
+        plain.AddComponent<BoxCollider>().size = new Vector3(1, 1, 1);
+        plain.AddComponent<ObservableObject>();
+        level.camera.transform.Rotate(0, 180, 0);
+        PlayerLoop.Frame();
+        Assert.True(plain.GetComponent<Outline>().enabled);
         Scenes.Press("<Keyboard>/e");
         Assert.Equal(1, Count("im a cube"));
     }

@@ -100,14 +100,17 @@ public class MenuTests : SceneTest
     {
         Host();
         Bare(false);
+        LobbyService.Instance.CreateLobbyAsync("Stale", 2, new CreateLobbyOptions { Data = new() { ["JoinCode"] = new DataObject(DataObject.VisibilityOptions.Public, "STALE", default) } });
         (NetworkManager client, _) = Scenes.Machine("Client");
         GameObject content = Scenes.Finder();
         content.transform.GetChild(1).GetComponent<LobbyDataDisplayer>().JoinLobby();
         Assert.Contains("Error: Join code is missing or invalid.", Log);
+        content.transform.GetChild(2).GetComponent<LobbyDataDisplayer>().JoinLobby();
+        Assert.Contains("Error: Error joining relay: Join code not found", Log);
         Assert.False(client.IsListening);
         content.transform.GetChild(0).GetComponent<LobbyDataDisplayer>().JoinLobby();
         Assert.Equal((true, 1UL), (client.IsListening, client.LocalClientId));
-        Assert.Equal(new[] { 2, 1 }, LobbyService.Instance.QueryLobbiesAsync().Result.Results.Select(l => l.Players.Count));
+        Assert.Equal(new[] { 2, 1, 1 }, LobbyService.Instance.QueryLobbiesAsync().Result.Results.Select(l => l.Players.Count));
     }
 
     [Fact]
