@@ -166,7 +166,7 @@ public class Level
         player.SetActive(true);
     }
 
-    private static GameObject Box(string name, Vector3 position, Vector3 size)
+    public static GameObject Box(string name, Vector3 position, Vector3 size)
     {
         GameObject box = Scenes.Make(name);
         box.transform.position = position;

@@ -129,9 +129,8 @@ public class GameTests : SceneTest
         Scenes.Press("<Keyboard>/e");
         Assert.Equal(1, Count("im a cube"));
         // An observable object that can't be interacted with.
-        GameObject plain = Scenes.Make("Plain");
-        (plain.layer, plain.transform.position) = (6, new Vector3(-4, 1.5f, 0));
-        plain.AddComponent<BoxCollider>().size = new Vector3(1, 1, 1);
+        GameObject plain = Level.Box("Plain", new Vector3(-4, 1.5f, 0), new Vector3(1, 1, 1));
+        plain.layer = 6;
         plain.AddComponent<ObservableObject>();
         level.camera.transform.Rotate(0, 180, 0);
         PlayerLoop.Frame();
