@@ -7,7 +7,7 @@ public class InputManager : MonoBehaviour
     private static InputManager _Singleton;
     public static InputManager Singleton => _Singleton;
 
-    public event Action OnLook;
+    public event Action OnInteract;
 
     public ControlSystem controls;
 
@@ -49,6 +49,6 @@ public class InputManager : MonoBehaviour
 
     private void OnIntractPerformed(InputAction.CallbackContext ctx)
     {
-        OnLook?.Invoke();
+        OnInteract?.Invoke();
     }
 }

@@ -93,15 +93,15 @@ public class PlayerInteractionSystem : NetworkBehaviour
             yield return null;  // Wait until the next frame
         }
 
-        // Now subscribe to the OnLook event
-        InputManager.Singleton.OnLook += Interact;
+        // Now subscribe to the OnInteract event
+        InputManager.Singleton.OnInteract += Interact;
     }
 
     void OnDisable()
     {
         if (InputManager.Singleton != null)
         {
-            InputManager.Singleton.OnLook -= Interact;
+            InputManager.Singleton.OnInteract -= Interact;
         }
     }
 
