@@ -12,7 +12,7 @@ public class EventManager : ScriptableObject
         OnSawSomething?.Invoke(data);
     }
 
-    public void OnNotSeeSomethingFun()
+    public void NotSeeSomething()
     {
         OnNotSeeSomething?.Invoke();
     }

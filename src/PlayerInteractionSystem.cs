@@ -65,7 +65,7 @@ public class PlayerInteractionSystem : NetworkBehaviour
 
         currentObject.GetComponent<IObserving>().PlayerIsNotLooking();
 
-        eventManager.OnNotSeeSomethingFun();
+        eventManager.NotSeeSomething();
 
     }
 
