@@ -34,8 +34,6 @@ public class PlayerHealthSystem : MonoBehaviour, IDamagable
     // Update is called once per frame
     void Update()
     {
-        {
-            RefreshHealth();
-        }
+        RefreshHealth();
     }
 }
